@@ -164,7 +164,7 @@ namespace ByrToBmp
 				return false;
 			}
 
-			fileName = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + ".\\" + 
+			fileName = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\" + 
                 this.m_FileHeader + "_" + this.GetModeIndex + ".msg";
 
 			if (!File.Exists(fileName))
