@@ -396,6 +396,19 @@ namespace ByrToBmp
 				dispWin = new FormDisp(ByrInfo.camno,byrFileName,saveFormat,dispLanguage,ImgNumber,saveRatio);
 				dispWin.FileName = byrFileName;
 				dispWin.DispBmpSet(miniDispBmp);	// 復元した画像データをセット
+				if(ByrInfo.ByrArray != null)
+				{
+					// The viewer names the images of a bfz capture folder by these numbers.
+					int[] cameraNo = new int[ByrInfo.camno];
+					int[] captureNo = new int[ByrInfo.camno];
+					for(camno=0;camno<ByrInfo.camno;camno++)
+					{
+						cameraNo[camno] = ByrInfo.ByrArray[camno].camerano;
+						captureNo[camno] = ByrInfo.ByrArray[camno].captureno;
+					}
+					dispWin.CameraNoSet(cameraNo);
+					dispWin.CaptureNoSet(captureNo);
+				}
 				dispWin.DispBmp(ImgNumber);
 				dispWin.Activate();
 				dispWin.ShowInTaskbar = false;
@@ -590,9 +603,6 @@ namespace ByrToBmp
 					listByrImgView.Items[listByrImgView.Items.Count-1].Tag = fileAry[i];
 					listByrImgView.Items[listByrImgView.Items.Count-1].ImageIndex = listByrImgView.Items.Count-1;
 					imgbuf.Dispose();
-					// The ImageList keeps its own copy of the image, so disposing the thumbnail
-					// here leaves the icon intact.
-					img.Dispose();
 				}
 			}
 			catch
