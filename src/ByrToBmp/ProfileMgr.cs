@@ -45,7 +45,7 @@ namespace ByrToBmp
 			}
 
 			int sectionEnd;
-			int index = FindKey(lines.ToArray(), section, key, out sectionEnd);
+			int index = FindKey(lines, section, key, out sectionEnd);
 			if (index >= 0)
 			{
 				lines[index] = key + "=" + value;
@@ -66,11 +66,11 @@ namespace ByrToBmp
 		/// The line of key in section, or -1. sectionEnd is the line after the section's last
 		/// entry, or -1 when there is no such section.
 		/// </summary>
-		private static int FindKey(string[] lines, string section, string key, out int sectionEnd)
+		private static int FindKey(IList<string> lines, string section, string key, out int sectionEnd)
 		{
 			sectionEnd = -1;
 			bool inSection = false;
-			for (int i = 0; i < lines.Length; i++)
+			for (int i = 0; i < lines.Count; i++)
 			{
 				string line = lines[i].Trim();
 				if (line.StartsWith("["))
