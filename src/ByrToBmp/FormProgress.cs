@@ -208,6 +208,7 @@ namespace ByrToBmp
 				}
 				if((( imgFormat != "bfz") && ( FiltLibIF.CheckCaptures( chgFileNames[j]) == false)) || ( FiltLibIF.MakeByrData( chgFileNames[j], ref bmdata) == false))
 				{
+					worker.ReportProgress(j + 1);
 					continue;
 				}
 				if( OutPutFolder == "")
@@ -332,22 +333,28 @@ namespace ByrToBmp
 						{
 							format = "tif";
 						}
-						Bitmap bmp;
+						Bitmap bmp = null;
 						try
 						{
 							FiltLibIF.ImageFiletoBitmap( chgFileNames[j], out bmp, 0, -1, -1);
 							FiltLibIF.savepicture( bmp, name + "." + format, fmt, ratio);
-							bmp.Dispose();
 						}
 						catch
 						{
 							MessageBox.Show( lang.GetText( "ErrMsg_Memory1") + "\n" +  lang.GetText( "ErrMsg_Memory2"));
 						}
+						finally
+						{
+							if( bmp != null)
+							{
+								bmp.Dispose();
+							}
+						}
 
 					}
 				}
 			}
-			worker.ReportProgress(j);
+			worker.ReportProgress(j + 1);
 			Thread.Sleep(50);
 		}
 		bmdata.ByrArray = null;
@@ -458,6 +465,7 @@ namespace ByrToBmp
 							MessageBox.Show( lang.GetText( "ErrMsg_FileSave"));
 						}
 					}
+					bmp.Dispose();
 				}
 			}
 			else
@@ -494,7 +502,7 @@ namespace ByrToBmp
 						{
 							format = "tif";
 						}
-						Bitmap bmp;
+						Bitmap bmp = null;
 						try
 						{
 							FiltLibIF.ImageFiletoBitmap( chgFileNames[j], out bmp, 0, -1, -1);
@@ -503,6 +511,13 @@ namespace ByrToBmp
 						catch
 						{
 							MessageBox.Show( lang.GetText( "ErrMsg_Memory1") + "\n" +  lang.GetText( "ErrMsg_Memory2"));
+						}
+						finally
+						{
+							if( bmp != null)
+							{
+								bmp.Dispose();
+							}
 						}
 
 					}
@@ -538,6 +553,10 @@ namespace ByrToBmp
 
 		private void backgroundWorker1_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
+			if( e.Error != null)
+			{
+				MessageBox.Show( lang.GetText( "ErrMsg_FileSave") + "\n" + e.Error.Message);
+			}
 			Close();
 		}
 		private void UpdateText()
