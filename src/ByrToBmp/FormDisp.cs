@@ -537,6 +537,8 @@ namespace ByrToBmp
 				try
 				{
 					Bitmap[] dispBmps;
+					int[] cameraNos = null;
+					int[] captureNos = null;
 
 					if ((Path.GetExtension(this.openImgFileDlg.FileName).ToLower() == ".byr") ||
 						(Path.GetExtension(this.openImgFileDlg.FileName).ToLower() == ".ifz"))
@@ -555,16 +557,16 @@ namespace ByrToBmp
 
 						// These arrays are sized by camno; entry i holds the camera and capture
 						// number of image i.
-						this.camerano = new int[MasterByr.camno];
-						this.captureno = new int[MasterByr.camno];
+						cameraNos = new int[MasterByr.camno];
+						captureNos = new int[MasterByr.camno];
 
 						dispBmps = new Bitmap[MasterByr.camno];
 
 						for (int i = 0; i < (MasterByr.camno); i++)
 						{
 							FiltLibIF.ByrtoBmp(MasterByr, out dispBmps[i], i);
-							this.camerano[i] = MasterByr.ByrArray[i].camerano;
-							this.captureno[i] = MasterByr.ByrArray[i].captureno;
+							cameraNos[i] = MasterByr.ByrArray[i].camerano;
+							captureNos[i] = MasterByr.ByrArray[i].captureno;
 						}
 					}
 					else
@@ -574,14 +576,19 @@ namespace ByrToBmp
 
 						// Image.FromStream needs its stream for the image's whole lifetime, so the
 						// image is copied into a new Bitmap before the stream is closed.
-						FileStream fs = new FileStream(this.openImgFileDlg.FileName, FileMode.Open, FileAccess.Read);
-						dispBmps[0] = new Bitmap(Image.FromStream(fs));
-						fs.Close();
+						using (FileStream fs = new FileStream(this.openImgFileDlg.FileName, FileMode.Open, FileAccess.Read))
+						using (Image image = Image.FromStream(fs))
+						{
+							dispBmps[0] = new Bitmap(image);
+						}
 
 						// This makes imgNum 1, so both paging buttons end up disabled.
 						MasterByr.camno = 1;
 					}
 
+					// 画像がすべて揃ってから、番号も新しいファイルのものにする (画像ファイルには番号がない)
+					this.camerano = cameraNos;
+					this.captureno = captureNos;
 					this.imgNum = MasterByr.camno;
 					this.imgDispNo = 0;
 
@@ -603,11 +610,20 @@ namespace ByrToBmp
 
 					// 入力ファイル名を管理用に保存
 					this.FileName = this.openImgFileDlg.FileName;
+					Bitmap[] oldBmps = this.dispBmp;
 					// This must come before DispBmp, which reads dispBmp at imgDispNo (reset to 0
 					// above).
 					this.DispBmpSet(dispBmps);
 
 					this.DispBmp(0);	// dispBmpからImageを生成
+					// 前のファイルの画像を解放する。表示に残っている画像は解放しない
+					foreach (Bitmap oldBmp in oldBmps)
+					{
+						if (oldBmp != this.pictureBox1.Image)
+						{
+							oldBmp.Dispose();
+						}
+					}
 
 					this.Activate();
 					this.ShowInTaskbar = false;
