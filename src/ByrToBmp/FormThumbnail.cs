@@ -276,7 +276,7 @@ namespace ByrToBmp
 		{
 			Bitmap shrinkImg = new Bitmap(w,h);
 			Graphics g = Graphics.FromImage(shrinkImg) ;
-			g.FillRectangle(new SolidBrush(Color.White), 0, 0, w, h) ;
+			g.FillRectangle(Brushes.White, 0, 0, w, h) ;
 			float scalew = (float)w / image.Width;
 			float scaleh = (float)h / image.Height;
 			float scalemin = Math.Min(scalew,scaleh);
@@ -383,13 +383,20 @@ namespace ByrToBmp
 					miniDispBmp = new Bitmap[1];			// 配列の設定
 					FileStream fs = new FileStream(byrFileName,FileMode.Open,FileAccess.Read);
 					try{
-						miniDispBmp[0] = new Bitmap(System.Drawing.Image.FromStream(fs));	// Bitmap画像を設定
+						using(System.Drawing.Image image = System.Drawing.Image.FromStream(fs))
+						{
+							miniDispBmp[0] = new Bitmap(image);	// Bitmap画像を設定
+						}
 					}
 					catch
 					{
 						MessageBox.Show(lang.GetText("ErrMsg_Memory1") + "\n" + lang.GetText("ErrMsg_Memory2"));
+						return;
 					}
-					fs.Close();
+					finally
+					{
+						fs.Close();
+					}
 					ByrInfo.camno = 1;
 				}
 
@@ -917,7 +924,7 @@ namespace ByrToBmp
 					//存在チェック
 					for (int j = 0; j < rCnt; j ++)
 					{
-						if (ifzName[rCnt] == tgtName)
+						if (ifzName[j] == tgtName)
 						{
 							flgExist = true;
 							break;
