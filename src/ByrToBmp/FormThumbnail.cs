@@ -796,7 +796,7 @@ namespace ByrToBmp
 				//全ファイル配列
 				FileInfo[] fileAry = d.GetFiles(extention);
 
-				FormProgress fp = new FormProgress(this.dispLanguage, 1);
+				FormProgress fp = new FormProgress(this.dispLanguage, makeImgFlagON);
 
 				fp.SetChangeFile(fileAry);
 				fp.ImgFormat = this.saveFormat;
@@ -820,11 +820,11 @@ namespace ByrToBmp
 				// form is created.
 				if (this.ifzFileRBtn.Checked || this.byrFileRBtn.Checked)
 				{
-					fp = new FormProgress(this.dispLanguage, 2);
+					fp = new FormProgress(this.dispLanguage, makeImgFlagIfzThumbnail);
 				}
 				else
 				{
-					fp = new FormProgress(this.dispLanguage, 1);
+					fp = new FormProgress(this.dispLanguage, makeImgFlagON);
 				}
 
 				//変換対象ファイル配列
