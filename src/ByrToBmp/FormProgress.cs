@@ -11,7 +11,7 @@ using System.Threading;
 namespace ByrToBmp
 {
 	/// <summary>
-	/// FormProgress の概a要。
+	/// FormProgress の概要。
 	/// </summary>
 	public class FormProgress : System.Windows.Forms.Form
 	{
@@ -48,7 +48,7 @@ namespace ByrToBmp
 		{
 			set
 			{
-				imgFormat = String.Copy( value);
+				imgFormat = value;
 				if( imgFormat.ToLower() == "bfz")
 				{
 					fmt = ImageFormat.Bmp;
